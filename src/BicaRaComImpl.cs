@@ -128,8 +128,6 @@ namespace BicaRaCom
             ServerError = 0x000000100
         }
 
-        private Exception e;
-
         /// <summary>
         /// HResult is 0xA0000000 plus the code. For example, NoTemplates gives 0xA0000006 and
         /// server code 5 gives 0xA0000105.
