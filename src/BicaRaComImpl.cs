@@ -72,7 +72,7 @@ namespace BicaRaCom
             // GetTemplate must not be called.
             if (m_templateList.Count == 0)
             {
-                MessageBox.Show(String.Format("Server nevrátil žádné konfigurace."), "Chyba", MessageBoxButton.OK,
+                MessageBox.Show("Server nevrátil žádné konfigurace.", "Chyba", MessageBoxButton.OK,
                                         MessageBoxImage.Error);
                 log.Info("No templates returned");
                 throw new BicaRaComException("Server returned empty template list", BicaRaComException.ErrorCode.NoTemplates);

@@ -70,10 +70,10 @@ namespace BicaRaCom
                     XmlNode msg_node = GetSingleElement(body_node, "Error/Message");
                     // A non-numeric code makes Int32.Parse throw FormatException instead of
                     // BicaRaComException.
-                    throw new BicaRaComException(msg_node.InnerText, (BicaRaComException.ErrorCode)
-                         (BicaRaComException.ErrorCode.ServerError + Int32.Parse(code_node.InnerText)));
+                    throw new BicaRaComException(msg_node.InnerText,
+                         BicaRaComException.ErrorCode.ServerError + Int32.Parse(code_node.InnerText));
                 default:
-                    throw new System.ArgumentException(String.Format("Unknown Body status"), "server_response");
+                    throw new System.ArgumentException("Unknown Body status", "server_response");
             }
 
             // A missing OK element or missing mandates yields an empty list rather than an error.
