@@ -86,26 +86,26 @@ namespace BicaRaCom
         /// </summary>
         public void GetTemplate()
         {
-            Template dbResult;
+            Template selected;
             
             if (m_templateList.Count == 1)
             {
-                dbResult = m_templateList[0];
+                selected = m_templateList[0];
             }
             else
             {
-                TemplateDisplay connectWindow = new TemplateDisplay(m_templateList);
-                ShowWindow(connectWindow, 700, 300, true);
-                if (!connectWindow.IsAccepted())
+                TemplateDisplay templateDisplay = new TemplateDisplay(m_templateList);
+                ShowWindow(templateDisplay, 700, 300, true);
+                if (!templateDisplay.IsAccepted())
                 {
                     throw new BicaRaComException("User canceled action", BicaRaComException.ErrorCode.UserCanceled);
                 }
-                dbResult = connectWindow.SelectedTemplate;
+                selected = templateDisplay.SelectedTemplate;
             }
 
-            PpId = dbResult.mPpId;
+            PpId = selected.mPpId;
             // Template content is itself Base64-encoded UTF-8 inside the XML.
-            TemplateContent = Encoding.UTF8.GetString(Convert.FromBase64String(dbResult.mContent));
+            TemplateContent = Encoding.UTF8.GetString(Convert.FromBase64String(selected.mContent));
             log.Debug("Success");
         }
     }

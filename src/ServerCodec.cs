@@ -49,7 +49,7 @@ namespace BicaRaCom
         /// </summary>
         public static List<Template> ParseResponse(string server_response)
         {
-            List<Template> dbResult = new List<Template>();
+            List<Template> templates = new List<Template>();
 
             XmlDocument xml = new XmlDocument();
             log.Debug("parsing server response");
@@ -99,12 +99,12 @@ namespace BicaRaCom
                         string config_desc = GetAttrValue(config, "description");
                         // Kept encoded here; GetTemplate decodes it.
                         string config_content = config.InnerText;
-                        dbResult.Add(new Template(mandate_id + " " + mandate_name, 
+                        templates.Add(new Template(mandate_id + " " + mandate_name, 
                             pp_id, pp_name, config_desc, config_content));
                     }
                 }
             }
-            return dbResult;
+            return templates;
         }
     }
 }
