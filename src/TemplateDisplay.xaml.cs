@@ -17,16 +17,16 @@ namespace BicaRaCom
     /// </summary>
     public partial class TemplateDisplay : System.Windows.Controls.UserControl
     {
-        ScrollViewer mListView1ScrollView_;
+        ScrollViewer mTemplateListScrollView_;
         /// <summary>
         /// Breadth-first search of the ListView's visual tree for its first ScrollViewer. A hit is
         /// cached, but a miss returns null and the next access searches again.
         /// </summary>
-        private ScrollViewer mListView1ScrollView
+        private ScrollViewer mTemplateListScrollView
         {
             get
             {
-                if (mListView1ScrollView_ == null)
+                if (mTemplateListScrollView_ == null)
                 {
                     Queue<DependencyObject> elementsToBeProcessed = new Queue<DependencyObject>();
                     elementsToBeProcessed.Enqueue(templateList);
@@ -38,10 +38,10 @@ namespace BicaRaCom
                         for (int i = 0; i < VisualTreeHelper.GetChildrenCount(element); i++)
                         {
                             DependencyObject child = VisualTreeHelper.GetChild(element, i);
-                            mListView1ScrollView_ = child as ScrollViewer;
-                            if (mListView1ScrollView_ != null)
+                            mTemplateListScrollView_ = child as ScrollViewer;
+                            if (mTemplateListScrollView_ != null)
                             {
-                                return mListView1ScrollView_;
+                                return mTemplateListScrollView_;
                             }
                             else
                             {
@@ -50,7 +50,7 @@ namespace BicaRaCom
                         }
                     }
                 }
-                return mListView1ScrollView_;
+                return mTemplateListScrollView_;
             }
         }
         private bool m_accepted;
@@ -108,7 +108,7 @@ namespace BicaRaCom
 
             // A visible vertical scrollbar takes width from the list, so it is subtracted before
             // the last column is sized.
-            if (mListView1ScrollView.ComputedVerticalScrollBarVisibility == Visibility.Visible)
+            if (mTemplateListScrollView.ComputedVerticalScrollBarVisibility == Visibility.Visible)
             {
                 width -= SystemParameters.VerticalScrollBarWidth;
             }
